@@ -533,10 +533,11 @@ namespace LorneLio.DriverLib
                                     }
 
                                     // The result string is read by fixed positions: characters
-                                    // 0-1, 4-5 and 6-7.
+                                    // 0-1, 4-5 and 6-7. The four-character untrusted marker is
+                                    // padded so that it reads as nothing installed.
                                     string dir_result = strDriverInstaller.Substring(0, 2);
-                                    string ins_result = strDriverInstaller.Substring(4, 2);
-                                    string icm_result = strDriverInstaller.Substring(6, 2);
+                                    string ins_result = strDriverInstaller.PadRight(8, '0').Substring(4, 2);
+                                    string icm_result = strDriverInstaller.PadRight(8, '0').Substring(6, 2);
 
                                     // In these cases, and for the untrusted "0110" marker, DPInst
                                     // is treated as not having installed the driver, and a direct
