@@ -22,7 +22,7 @@ namespace LorneLio.Tests
             {
             }
 
-            public Bitmap Paint()
+            public Bitmap PaintToBitmap()
             {
                 Bitmap bitmap = new Bitmap(Width, Height);
                 using (Graphics graphics = Graphics.FromImage(bitmap))
@@ -69,19 +69,19 @@ namespace LorneLio.Tests
             Entry row = Add("Scan");
             Entry underlined = Add("Settings", isHorizontal: true);
 
-            Bitmap painted = header.Paint();
+            Bitmap painted = header.PaintToBitmap();
             Assert.Equal(new Size(240, 60), painted.Size);
             AssertColor(Header, painted, 200, 5);
 
-            Assert.Equal(new Size(240, 1), separator.Paint().Size);
+            Assert.Equal(new Size(240, 1), separator.PaintToBitmap().Size);
 
-            painted = row.Paint();
+            painted = row.PaintToBitmap();
             Assert.Equal(new Size(240, 40), painted.Size);
             AssertColor(Normal, painted, 200, 5);
             AssertColor(Line, painted, 30, 20);
             AssertColor(Normal, painted, 200, row.ContentRectangle.Bottom - 1);
 
-            painted = underlined.Paint();
+            painted = underlined.PaintToBitmap();
             AssertColor(Line, painted, 30, 20);
             AssertColor(Line, painted, 200, underlined.ContentRectangle.Bottom - 1);
         }
@@ -92,9 +92,9 @@ namespace LorneLio.Tests
             Entry row = Add("Scan");
 
             row.Enter();
-            Bitmap hovered = row.Paint();
+            Bitmap hovered = row.PaintToBitmap();
             row.Leave();
-            Bitmap left = row.Paint();
+            Bitmap left = row.PaintToBitmap();
 
             AssertColor(Hover, hovered, 200, 5);
             AssertColor(Hover, hovered, 30, 20);
