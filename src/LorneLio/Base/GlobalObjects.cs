@@ -13,7 +13,7 @@ namespace LorneLio.Base
     {
         public static readonly Logger AppLogger = new Logger(Path.Combine(GetLogFolder(), "application.log"));
 
-        public static readonly cGeneralSettings GENERAL_SETTINGS = cGeneralSettings.Load(GetSettingsPath());
+        public static readonly cGeneralSettings GENERAL_SETTINGS = cGeneralSettings.Load();
 
         public static readonly cHardwareDetails oHardwareDetails = new cHardwareDetails();
 

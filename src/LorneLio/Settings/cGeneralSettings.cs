@@ -10,9 +10,6 @@ namespace LorneLio.Settings
     /// </summary>
     public class cGeneralSettings
     {
-        [XmlIgnore]
-        public string strSettingsPath;
-
         public string urlDriverDownloadFolder = Path.Combine(GlobalObjects.GetDataFolder(), "Downloads");
 
         /// <summary>
@@ -29,24 +26,22 @@ namespace LorneLio.Settings
             return LastScanStatus;
         }
 
-        public static cGeneralSettings Load(string path)
+        public static cGeneralSettings Load()
         {
-            cGeneralSettings oSettings = new cGeneralSettings();
-            if (File.Exists(path))
+            if (!File.Exists(GlobalObjects.GetSettingsPath()))
             {
-                using (FileStream fs = File.OpenRead(path))
-                {
-                    oSettings = (cGeneralSettings)new XmlSerializer(typeof(cGeneralSettings)).Deserialize(fs);
-                }
+                return new cGeneralSettings();
             }
-            oSettings.strSettingsPath = path;
-            return oSettings;
+            using (FileStream fs = File.OpenRead(GlobalObjects.GetSettingsPath()))
+            {
+                return (cGeneralSettings)new XmlSerializer(typeof(cGeneralSettings)).Deserialize(fs);
+            }
         }
 
         public void Save()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(strSettingsPath));
-            using (FileStream fs = File.Create(strSettingsPath))
+            Directory.CreateDirectory(GlobalObjects.GetDataFolder());
+            using (FileStream fs = File.Create(GlobalObjects.GetSettingsPath()))
             {
                 new XmlSerializer(typeof(cGeneralSettings)).Serialize(fs, this);
             }
