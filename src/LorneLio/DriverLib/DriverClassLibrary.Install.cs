@@ -94,12 +94,13 @@ namespace LorneLio.DriverLib
                     break;
                 }
                 string infName = Registry.GetValue(CLASS_KEY + driver.DriverKey, "InfPath", null) as string;
-                if (string.IsNullOrEmpty(infName) || !File.Exists(Path.Combine(driverHelper.GetDirectoryPath(17), infName)))
+                string infPath = string.IsNullOrEmpty(infName) ? null : Path.Combine(driverHelper.GetDirectoryPath(17), infName);
+                if (infPath == null || !File.Exists(infPath))
                 {
                     GlobalObjects.AppLogger.WriteLogVerbose("No installed INF to back up for {0}", driver.DriverName);
                     continue;
                 }
-                CopyFileWithPermission(Path.Combine(driverHelper.GetDirectoryPath(17), infName), Path.Combine(strBackupPath, driver.DriverId.ToString(), infName));
+                CopyFileWithPermission(infPath, Path.Combine(strBackupPath, driver.DriverId.ToString(), infName));
                 if (bAddToHistory)
                 {
                     AddInformationToHistory(driver, OPERATION_TYPE.BACKUP);
@@ -221,7 +222,8 @@ namespace LorneLio.DriverLib
                 return false;
             }
             GlobalObjects.AppLogger.WriteLogVerbose("Device {0} reports problem {1}", update.DriverInfo.DeviceInstanceId, problem);
-            string strBackupInf = Directory.Exists(GetBackupFolder()) ? Directory.GetDirectories(GetBackupFolder()).OrderByDescending(d => d)
+            string strBackupFolder = GetBackupFolder();
+            string strBackupInf = Directory.Exists(strBackupFolder) ? Directory.GetDirectories(strBackupFolder).OrderByDescending(d => d)
                 .Select(d => Path.Combine(d, update.DriverInfo.DriverId.ToString())).Where(Directory.Exists)
                 .SelectMany(d => Directory.GetFiles(d, "*.inf")).FirstOrDefault() : null;
             bool bRestart = false;
