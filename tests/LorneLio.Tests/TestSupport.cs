@@ -16,8 +16,8 @@ using Xunit;
 namespace LorneLio.Tests
 {
     /// <summary>
-    /// A clean machine for each test: an empty data folder, and the Windows folder and the
-    /// registry in a temporary folder.
+    /// A clean machine for each test: an empty data folder, and the Windows folder in a temporary
+    /// folder, where the run settings put the registry too.
     /// </summary>
     public static class TestMachine
     {
@@ -26,7 +26,6 @@ namespace LorneLio.Tests
 
         static TestMachine()
         {
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
             Environment.SetEnvironmentVariable("windir", Windows);
         }
 
