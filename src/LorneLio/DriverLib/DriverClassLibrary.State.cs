@@ -93,20 +93,26 @@ namespace LorneLio.DriverLib
             });
         }
 
+        /// <summary>A progress record for the package that is being downloaded.</summary>
+        private void ReportDownload(INSTALL_STAGES stage, long bytesReceived, long bytesTotal, long downloadPercent)
+        {
+            bw_driver_update_progress_updateUI(counter, totalOutDatedDriverCnt, curDownloadDriverName, stage, counter * 100 / totalOutDatedDriverCnt, curDriverDownloadId, bytesReceived, bytesTotal, downloadPercent, retry);
+        }
+
         private void fileDownloader_DownloadProgress(long bytesReceived, long bytesTotal)
         {
-            bw_driver_update_progress_updateUI(counter, totalOutDatedDriverCnt, curDownloadDriverName, INSTALL_STAGES.DOWNLOADING, counter * 100 / totalOutDatedDriverCnt, curDriverDownloadId, bytesReceived, bytesTotal, bytesTotal > 0 ? bytesReceived * 100 / bytesTotal : 0, retry);
+            ReportDownload(INSTALL_STAGES.DOWNLOADING, bytesReceived, bytesTotal, bytesTotal > 0 ? bytesReceived * 100 / bytesTotal : 0);
         }
 
         private void fileDownloader_DownloadRetry(int attempt)
         {
             retry = attempt;
-            bw_driver_update_progress_updateUI(counter, totalOutDatedDriverCnt, curDownloadDriverName, INSTALL_STAGES.DOWNLOAD_RETRY, counter * 100 / totalOutDatedDriverCnt, curDriverDownloadId, 0, 0, 0, retry);
+            ReportDownload(INSTALL_STAGES.DOWNLOAD_RETRY, 0, 0, 0);
         }
 
         private void fileDownloader_DownloadCompleted(eDownloadStatus status)
         {
-            bw_driver_update_progress_updateUI(counter, totalOutDatedDriverCnt, curDownloadDriverName, status == eDownloadStatus.Success ? INSTALL_STAGES.DOWNLOAD_COMPLETED : INSTALL_STAGES.DOWNLOAD_FAILED, counter * 100 / totalOutDatedDriverCnt, curDriverDownloadId, 0, 0, 0, retry);
+            ReportDownload(status == eDownloadStatus.Success ? INSTALL_STAGES.DOWNLOAD_COMPLETED : INSTALL_STAGES.DOWNLOAD_FAILED, 0, 0, 0);
         }
 
         /// <summary>
