@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using LorneLio.DriverLib;
 using LorneLio.Upgrader;
 using Xunit;
@@ -21,7 +20,6 @@ namespace LorneLio.Tests
             Directory.CreateDirectory(TestMachine.Root);
             File.WriteAllBytes(path, data.Take(1000).ToArray());
             using (DownloadServer server = new DownloadServer { FailFirst = 1 })
-            using (MD5 md5 = MD5.Create())
             {
                 server.Files["/partial.zip"] = data;
                 DownloadManager manager = new DownloadManager();
@@ -33,7 +31,7 @@ namespace LorneLio.Tests
                 {
                     LocalSavePath = path,
                     UpgradeUrl = server.BaseUrl + "/partial.zip",
-                    Md5Hash = BitConverter.ToString(md5.ComputeHash(data)).Replace("-", "")
+                    Md5Hash = TestMachine.Md5(data)
                 };
 
                 Assert.Equal(eDownloadStatus.Success, manager.DownloadResumableFileWithRetry(upgrade, true, true, true));

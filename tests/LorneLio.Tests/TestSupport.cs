@@ -6,6 +6,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using LorneLio.Base;
@@ -31,22 +32,27 @@ namespace LorneLio.Tests
 
         public static void Reset()
         {
-            Directory.CreateDirectory(GlobalObjects.GetDataFolder());
             foreach (string folder in new[] { GlobalObjects.GetDataFolder(), Windows })
             {
-                foreach (string dir in Directory.Exists(folder) ? Directory.GetDirectories(folder) : new string[0])
+                if (Directory.Exists(folder))
                 {
-                    Directory.Delete(dir, true);
-                }
-                foreach (string file in Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0])
-                {
-                    File.Delete(file);
+                    Directory.Delete(folder, true);
                 }
             }
+            Directory.CreateDirectory(GlobalObjects.GetDataFolder());
             Directory.CreateDirectory(Path.Combine(Windows, "INF"));
             GlobalObjects.GENERAL_SETTINGS.LastScanStatus = null;
             GlobalObjects.GENERAL_SETTINGS.AutoRestorePoint = true;
             GlobalObjects.GENERAL_SETTINGS.urlDriverDownloadBase = string.Empty;
+        }
+
+        /// <summary>The MD5 of the bytes as hex, as a driver list gives it.</summary>
+        public static string Md5(byte[] data)
+        {
+            using (MD5 md5 = MD5.Create())
+            {
+                return BitConverter.ToString(md5.ComputeHash(data)).Replace("-", "");
+            }
         }
 
         /// <summary>A zip package holding the named files.</summary>

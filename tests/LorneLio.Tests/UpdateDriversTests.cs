@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
 using System.Xml.Serialization;
 using LorneLio.Base;
@@ -36,14 +35,6 @@ namespace LorneLio.Tests
             server.Dispose();
         }
 
-        private static string Md5(byte[] data)
-        {
-            using (MD5 md5 = MD5.Create())
-            {
-                return BitConverter.ToString(md5.ComputeHash(data)).Replace("-", "");
-            }
-        }
-
         private static string HardwareId(int id)
         {
             return @"PCI\VEN_8086&DEV_100" + id;
@@ -63,7 +54,7 @@ namespace LorneLio.Tests
                 DeviceInstanceId = HardwareId(id) + @"\3&11583659&0&C8",
                 DriverKey = @"{4d36e972-e325-11ce-bfc1-08002be10318}\000" + id,
                 Url = "https://drivers.s3.amazonaws.com/packages/" + name + ".zip",
-                Md5 = Md5(package),
+                Md5 = TestMachine.Md5(package),
                 AvailableInf = name + ".inf",
                 AvailableCatFile = name + ".cat",
                 AvailableHardwareId = HardwareId(id),
