@@ -7,6 +7,7 @@ using System.Text;
 using System.Xml.Serialization;
 using LorneLio.Base;
 using LorneLio.DriverLib;
+using LorneLio.Settings;
 using Microsoft.Win32;
 using Xunit;
 
@@ -126,7 +127,10 @@ namespace LorneLio.Tests
                 List<DriverInfo> saved = (List<DriverInfo>)new XmlSerializer(typeof(List<DriverInfo>)).Deserialize(fs);
                 Assert.All(saved, d => Assert.True(d.IsInstalled));
             }
-            Assert.NotEqual(DateTime.MinValue, GlobalObjects.GENERAL_SETTINGS.GetLastScanStaus().UpdateDate);
+            // The scan status is saved with the settings: the update's date, nothing left outdated.
+            ScanStatus status = cGeneralSettings.Load().GetLastScanStaus();
+            Assert.NotEqual(DateTime.MinValue, status.UpdateDate);
+            Assert.Equal(0, status.OutdatedDriversCount);
         }
 
         [Fact]
@@ -170,6 +174,7 @@ namespace LorneLio.Tests
             Assert.True(untrusted.IsNeedUpdate);
             Assert.Equal(new[] { 1 }, Result.InstalledDriverIds);
             Assert.Equal(1, Stages.Count(s => s == INSTALL_STAGES.INSTALL_SUCCESS));
+            Assert.Equal(1, cGeneralSettings.Load().GetLastScanStaus().OutdatedDriversCount);
         }
 
         [Fact]
