@@ -166,15 +166,32 @@ namespace LorneLio.Tests
             answerUntrusted = false;
             DriverInfo trusted = AddDriver(1, "trusted", true);
             DriverInfo untrusted = AddDriver(2, "untrusted", false);
+            DriverInfo secondUntrusted = AddDriver(3, "other", false);
+
+            Assert.True(Run(1, 2, 3));
+
+            Assert.True(trusted.IsInstalled);
+            // The one answer holds for every untrusted driver of the run.
+            Assert.Single(records.OfType<UntrustedDriversPrompt>());
+            Assert.All(new[] { untrusted, secondUntrusted }, d => Assert.True(!d.IsInstalled && d.IsNeedUpdate));
+            Assert.Equal(new[] { 1 }, Result.InstalledDriverIds);
+            Assert.Equal(1, Stages.Count(s => s == INSTALL_STAGES.INSTALL_SUCCESS));
+            Assert.Equal(2, cGeneralSettings.Load().GetLastScanStaus().OutdatedDriversCount);
+        }
+
+        [Fact]
+        public void SetupLogIsPutBackAfterEachDpInstRun()
+        {
+            string setupLog = Path.Combine(TestMachine.Windows, "SETUPAPI.LOG");
+            File.WriteAllText(setupLog, "machine's own setup log", Encoding.Unicode);
+            AddDriver(1, "trusted", true);
+            AddDriver(2, "second", true);
 
             Assert.True(Run(1, 2));
 
-            Assert.True(trusted.IsInstalled);
-            Assert.False(untrusted.IsInstalled);
-            Assert.True(untrusted.IsNeedUpdate);
-            Assert.Equal(new[] { 1 }, Result.InstalledDriverIds);
-            Assert.Equal(1, Stages.Count(s => s == INSTALL_STAGES.INSTALL_SUCCESS));
-            Assert.Equal(1, cGeneralSettings.Load().GetLastScanStaus().OutdatedDriversCount);
+            Assert.Equal("machine's own setup log", File.ReadAllText(setupLog, Encoding.Unicode));
+            Assert.False(File.Exists(Path.Combine(TestMachine.Windows, "SETUPAPITEMP.LOG")));
+            Assert.Contains("DPInst installed", File.ReadAllText(GlobalObjects.GetInstallRestoreLogPath(), Encoding.Unicode));
         }
 
         [Fact]
@@ -197,6 +214,8 @@ namespace LorneLio.Tests
         [Fact]
         public void DeviceWithAProblemAfterAFailedInstallGetsItsBackupAndTheUpdateIsExcluded()
         {
+            string setupLog = Path.Combine(TestMachine.Windows, "SETUPAPI.LOG");
+            File.WriteAllText(setupLog, "machine's own setup log", Encoding.Unicode);
             DriverInfo driver = AddDriver(1, "untrusted", false, @"PCI\VEN_10EC&DEV_8168");
 
             Assert.True(Run(1));
@@ -205,6 +224,8 @@ namespace LorneLio.Tests
             Assert.False(driver.IsInstalled);
             Assert.Equal(driver.Md5, driver.ExcludedMd5);
             Assert.Contains("RESTORE\t1", History().Select(l => string.Join("\t", l.Split('\t').Skip(1).Take(2))));
+            // No DPInst run, so the setup log stays where it was.
+            Assert.True(File.Exists(setupLog));
         }
     }
 }

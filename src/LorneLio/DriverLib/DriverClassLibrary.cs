@@ -39,7 +39,8 @@ namespace LorneLio.DriverLib
                     firstUpdate = true;
                     strInstallSummary = Environment.NewLine + "Driver Update Maxx first installation" + Environment.NewLine;
                     strInstallSummary += "==============================================" + Environment.NewLine + Environment.NewLine;
-                    strInstallSummary += StringLoader.GetString("STR_TIME") + @": " + GlobalObjects.oHardwareDetails.ComputerName + Environment.NewLine;
+                    strInstallSummary += StringLoader.GetString("STR_TIME") + @": " + DateTime.Now.ToString() + Environment.NewLine;
+                    strInstallSummary += "Computer: " + GlobalObjects.oHardwareDetails.ComputerName + Environment.NewLine;
                     strInstallSummary += "Operating System: " + GlobalObjects.oHardwareDetails.OS + Environment.NewLine;
                     strInstallSummary += "Processor: " + GlobalObjects.oHardwareDetails.processorDetails.ProcessorName + Environment.NewLine;
                     strInstallSummary += StringLoader.GetString("STR_MEMORY_MB") + @": " + GlobalObjects.oHardwareDetails.PhysicalMemory + Environment.NewLine + Environment.NewLine;
@@ -115,8 +116,8 @@ namespace LorneLio.DriverLib
 
                 // These are installers already in the download folder, except the console
                 // application. Each Value is the path with the download folder text removed, e.g.
-                // "C:\dl\a\setup.exe" becomes "\a\setup.exe". Line 176 compares that Value with
-                // InstallerName.
+                // "C:\dl\a\setup.exe" becomes "\a\setup.exe". The copy below compares that Value's
+                // file name with InstallerName.
                 List<KeyValuePair<string, string>> lstInstallerFiles = Directory.GetFiles(GlobalObjects.GENERAL_SETTINGS.urlDriverDownloadFolder, "*.exe", SearchOption.AllDirectories).Where(fn => !string.Equals(Path.GetFileName(fn), GlobalObjects.GetConsoleApplicationName(), StringComparison.OrdinalIgnoreCase)).Select(x => new KeyValuePair<string, string>(x, x.Replace(GlobalObjects.GENERAL_SETTINGS.urlDriverDownloadFolder, ""))).ToList();
 
                 GlobalObjects.AppLogger.WriteLogVerbose("pfnProgressCallback is set for DownloadManager");
@@ -198,7 +199,7 @@ namespace LorneLio.DriverLib
                                 // When nothing matches, FirstOrDefault returns a default
                                 // KeyValuePair whose Key is null. The IsNullOrEmpty check below
                                 // then falls through to a download.
-                                var kpOldExe = lstInstallerFiles.FirstOrDefault(n => string.Compare(n.Value, driverUpdate.InstallerName, true) == 0);
+                                var kpOldExe = lstInstallerFiles.FirstOrDefault(n => string.Compare(Path.GetFileName(n.Value), driverUpdate.InstallerName, true) == 0);
                                 previousVersionPath = kpOldExe.Key;
                             }
 
@@ -412,12 +413,11 @@ namespace LorneLio.DriverLib
                 }
                 #endregion
 
-                // The existing setup log is moved aside before installing, so the log DPInst
+                // The existing setup log is moved aside before each DPInst run, so the log DPInst
                 // writes for one driver can be taken as the restore log. The original is put back
-                // at line 457.
+                // right after that run.
                 string strPreTempSetupFilePath = Path.Combine(driverHelper.GetDirectoryPath(10), "SETUPAPI.LOG");
                 string strTempSetupFilePath = Path.Combine(driverHelper.GetDirectoryPath(10), "SETUPAPITEMP.LOG");
-                GlobalObjects.oHelper.MoveFile(strPreTempSetupFilePath, strTempSetupFilePath);
 
                 ScanForHardwareChanges();
 
@@ -446,16 +446,19 @@ namespace LorneLio.DriverLib
                     // The prompt is shown once per run. After the user answers,
                     // InstallUntrustedConfirmed stays true, so every later untrusted driver
                     // follows the same answer.
-                    if (driver.DriverInfo.bTrustedPublisher == false && InstallUntrustedConfirmed == false)
+                    if (driver.DriverInfo.bTrustedPublisher == false)
                     {
-                        bw_driver_update_progress_AskUntrusted(installerDrivers.Count(d => d.DriverInfo.bTrustedPublisher == true), installerDrivers.Count(d => d.DriverInfo.bTrustedPublisher == false));
-                        GlobalObjects.AppLogger.WriteLogVerbose("After changed InstallUntrustedDrivers <{0}>", InstallUntrustedDrivers);
-                        // This waits for the UI thread to record the user's answer before going
-                        // on.
-                        while (InstallUntrustedConfirmed == false)
+                        if (InstallUntrustedConfirmed == false)
                         {
-                            // display the MsgBox and wait until it's closed
-                            Thread.Sleep(250);
+                            bw_driver_update_progress_AskUntrusted(installerDrivers.Count(d => d.DriverInfo.bTrustedPublisher == true), installerDrivers.Count(d => d.DriverInfo.bTrustedPublisher == false));
+                            GlobalObjects.AppLogger.WriteLogVerbose("After changed InstallUntrustedDrivers <{0}>", InstallUntrustedDrivers);
+                            // This waits for the UI thread to record the user's answer before going
+                            // on.
+                            while (InstallUntrustedConfirmed == false)
+                            {
+                                // display the MsgBox and wait until it's closed
+                                Thread.Sleep(250);
+                            }
                         }
                         if (InstallUntrustedDrivers == false)
                         {
@@ -516,6 +519,7 @@ namespace LorneLio.DriverLib
                                     }
                                     else
                                     {
+                                        GlobalObjects.oHelper.MoveFile(strPreTempSetupFilePath, strTempSetupFilePath);
                                         // The restore log is deleted before the move so it holds
                                         // only this install's setup log.
                                         strDriverInstaller = ExecuteDpInst(dpDestinationPath, false);
