@@ -125,17 +125,16 @@ public class ImageConverterwpf {
             myBitmapImage.EndInit();
         } catch (Exception es) {
             GlobalObjects.AppLogger.LogException("ConvertBitMapToBitmapImage", es);
-
+            return null;
         }
         return myBitmapImage;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]
     public BitmapImage Base64StringToImage(string base64EncodedImage) {
-        // Strips only a PNG data-URI prefix, then drops one trailing character. Other data: types
-        // keep their prefix, so FromBase64String throws for them; this method has no catch.
+        // Strips only a PNG data-URI prefix. Other data: types keep their prefix, so
+        // FromBase64String throws for them; this method has no catch.
         if (base64EncodedImage.StartsWith("data:")) {
             base64EncodedImage = base64EncodedImage.Replace("data:image/png;base64,", "");
-            base64EncodedImage = base64EncodedImage.Remove(base64EncodedImage.Length - 1);
         }
         byte[] binaryData;
         binaryData = Convert.FromBase64String(base64EncodedImage);

@@ -21,17 +21,23 @@ public class cToolStripMenuItem : System.Windows.Forms.ToolStripMenuItem {
     private System.Drawing.Color oLineColor = Color.FromArgb(58,78,112);
     private System.Drawing.Color oColorNormal = Color.FromArgb(8,28,62);
     private System.Drawing.Color oColorHover = Color.FromArgb(74,90,118);
+    // Loaded once: a font made from the collection needs the collection kept alive.
+    private static PrivateFontCollection privateFonts;
     [MethodImpl(MethodImplOptions.NoInlining)]
     public Font GetFontFamiliy() {
         Font myFont = new Font("Arial", 12f);
         try
         {
-            PrivateFontCollection privateFonts = new PrivateFontCollection();
-            privateFonts.AddFontFile( GlobalObjects.GetFontFilePath());
+            if (privateFonts == null) {
+                privateFonts = new PrivateFontCollection();
+                privateFonts.AddFontFile( GlobalObjects.GetFontFilePath());
+            }
+            Font oFallback = myFont;
             if (isLargeIcon)
                 myFont = new Font(privateFonts.Families[0], 13.5f);
             else
                 myFont = new Font(privateFonts.Families[0], 12f);
+            oFallback.Dispose();
 
         } catch(Exception es)
         {
@@ -99,11 +105,11 @@ public class cToolStripMenuItem : System.Windows.Forms.ToolStripMenuItem {
             if (this.bIsAppName) {
                 e.Graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SystemDefault;
                 if (this.Image != null) {
-                    e.Graphics.FillRectangle(new System.Drawing.SolidBrush(oColorApp), new System.Drawing.Rectangle(this.ContentRectangle.Left, this.ContentRectangle.Top, this.ContentRectangle.Width, this.ContentRectangle.Height));
+                    using (System.Drawing.SolidBrush oBrush = new System.Drawing.SolidBrush(oColorApp)) e.Graphics.FillRectangle(oBrush, new System.Drawing.Rectangle(this.ContentRectangle.Left, this.ContentRectangle.Top, this.ContentRectangle.Width, this.ContentRectangle.Height));
                 }
                 base.OnPaint(e);
                 System.Drawing.Graphics oGraphics = e.Graphics;
-                e.Graphics.FillRectangle(new System.Drawing.SolidBrush(oColorApp), new System.Drawing.Rectangle(this.ContentRectangle.Left, this.ContentRectangle.Top, this.ContentRectangle.Width, this.ContentRectangle.Height));
+                using (System.Drawing.SolidBrush oBrush = new System.Drawing.SolidBrush(oColorApp)) e.Graphics.FillRectangle(oBrush, new System.Drawing.Rectangle(this.ContentRectangle.Left, this.ContentRectangle.Top, this.ContentRectangle.Width, this.ContentRectangle.Height));
                 // The icon sits at +5,+10 at 32x32, and the text starts at x+40, just past the
                 // icon.
                 oGraphics.DrawIcon(global::QDUUI.Properties.Resources.application, new System.Drawing.Rectangle(this.ContentRectangle.Left + 5, this.ContentRectangle.Top + 10, 32, 32));
@@ -111,41 +117,45 @@ public class cToolStripMenuItem : System.Windows.Forms.ToolStripMenuItem {
             } else {
                 e.Graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
                 if (this.Image != null) {
-                    e.Graphics.FillRectangle(new System.Drawing.SolidBrush(oColorNormal), new System.Drawing.Rectangle(this.ContentRectangle.Left, this.ContentRectangle.Top, this.ContentRectangle.Width, this.ContentRectangle.Height));
+                    using (System.Drawing.SolidBrush oBrush = new System.Drawing.SolidBrush(oColorNormal)) e.Graphics.FillRectangle(oBrush, new System.Drawing.Rectangle(this.ContentRectangle.Left, this.ContentRectangle.Top, this.ContentRectangle.Width, this.ContentRectangle.Height));
                 }
                 base.OnPaint(e);
                 System.Drawing.Graphics oGraphics = e.Graphics;
                 if (this.Image == null) {
                     if (bIsDrawLine)
-                        oGraphics.DrawLine(new System.Drawing.Pen(this.oLineColor), new System.Drawing.Point(this.ContentRectangle.Left, this.ContentRectangle.Bottom - 1), new System.Drawing.Point(this.ContentRectangle.Left, this.ContentRectangle.Bottom - 1));
+                        using (System.Drawing.Pen oPen = new System.Drawing.Pen(this.oLineColor)) oGraphics.DrawLine(oPen, new System.Drawing.Point(this.ContentRectangle.Left, this.ContentRectangle.Bottom - 1), new System.Drawing.Point(this.ContentRectangle.Right, this.ContentRectangle.Bottom - 1));
                 }
                 // The hover branch repaints the whole content area in the hover colour, which
                 // hides what base.OnPaint drew. It draws no divider lines, so the dividers drop
                 // out while the row is highlighted.
                 if (bMousehover) {
-                    e.Graphics.FillRectangle(new System.Drawing.SolidBrush(oColorHover), new System.Drawing.Rectangle(this.ContentRectangle.Left, this.ContentRectangle.Top, this.ContentRectangle.Width, this.ContentRectangle.Height));
+                    using (System.Drawing.SolidBrush oBrush = new System.Drawing.SolidBrush(oColorHover)) e.Graphics.FillRectangle(oBrush, new System.Drawing.Rectangle(this.ContentRectangle.Left, this.ContentRectangle.Top, this.ContentRectangle.Width, this.ContentRectangle.Height));
                     
-                     oGraphics.DrawString(this.sFontSting, GetFontFamiliy(), Brushes.White, new System.Drawing.Point(this.ContentRectangle.Left + 3, this.ContentRectangle.Top + 10));
+                     using (Font oGlyphFont = GetFontFamiliy()) oGraphics.DrawString(this.sFontSting, oGlyphFont, Brushes.White, new System.Drawing.Point(this.ContentRectangle.Left + 3, this.ContentRectangle.Top + 10));
                     oGraphics.DrawString(this.Text, this.Font, Brushes.White, new System.Drawing.Point(this.ContentRectangle.Left + 35, this.ContentRectangle.Top + 8));
 
                 } else {
-                    e.Graphics.FillRectangle(new System.Drawing.SolidBrush(oColorNormal), new System.Drawing.Rectangle(this.ContentRectangle.Left, this.ContentRectangle.Top, this.ContentRectangle.Width, this.ContentRectangle.Height));
-                    oGraphics.DrawString(this.sFontSting, GetFontFamiliy(), Brushes.White, new System.Drawing.Point(this.ContentRectangle.Left + 3, this.ContentRectangle.Top + 10));
+                    using (System.Drawing.SolidBrush oBrush = new System.Drawing.SolidBrush(oColorNormal)) e.Graphics.FillRectangle(oBrush, new System.Drawing.Rectangle(this.ContentRectangle.Left, this.ContentRectangle.Top, this.ContentRectangle.Width, this.ContentRectangle.Height));
+                    using (Font oGlyphFont = GetFontFamiliy()) oGraphics.DrawString(this.sFontSting, oGlyphFont, Brushes.White, new System.Drawing.Point(this.ContentRectangle.Left + 3, this.ContentRectangle.Top + 10));
                     oGraphics.DrawString(this.Text, this.Font, Brushes.White, new System.Drawing.Point(this.ContentRectangle.Left + 35, this.ContentRectangle.Top + 8));
 
                     if (bIsDrawLine)
                     {
-                        var oPen = new System.Drawing.Pen(new System.Drawing.SolidBrush(oLineColor));
-                        // Vertical divider at x=30 runs from y=0 to 240. The row is 40 high, so it
-                        // covers the full row height; it separates the glyph column from the text
-                        // at x+35.
-                        e.Graphics.DrawLine(oPen, new System.Drawing.Point(30, 0), new System.Drawing.Point(30, 240));
-                        if (this.isHorizontal)
+                        using (var oPen = new System.Drawing.Pen(oLineColor))
                         {
-                            System.Drawing.Pen oHPen = new System.Drawing.Pen(new System.Drawing.SolidBrush(oLineColor));
-                            // The horizontal bottom line starts at x+29, next to the vertical
-                            // divider, so it only underlines the text column.
-                            e.Graphics.DrawLine(oHPen, new System.Drawing.Point(this.ContentRectangle.Left + 29, this.ContentRectangle.Bottom - 1), new System.Drawing.Point(this.ContentRectangle.Right, this.ContentRectangle.Bottom - 1));
+                            // Vertical divider at x=30 runs from y=0 to 240. The row is 40 high, so it
+                            // covers the full row height; it separates the glyph column from the text
+                            // at x+35.
+                            e.Graphics.DrawLine(oPen, new System.Drawing.Point(30, 0), new System.Drawing.Point(30, 240));
+                            if (this.isHorizontal)
+                            {
+                                using (System.Drawing.Pen oHPen = new System.Drawing.Pen(oLineColor))
+                                {
+                                    // The horizontal bottom line starts at x+29, next to the vertical
+                                    // divider, so it only underlines the text column.
+                                    e.Graphics.DrawLine(oHPen, new System.Drawing.Point(this.ContentRectangle.Left + 29, this.ContentRectangle.Bottom - 1), new System.Drawing.Point(this.ContentRectangle.Right, this.ContentRectangle.Bottom - 1));
+                                }
+                            }
                         }
 
                     }

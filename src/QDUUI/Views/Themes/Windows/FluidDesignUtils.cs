@@ -57,6 +57,8 @@ namespace QDUUI.Views.Themes.Windows
         // COLORIZATION function, gets the current Windows 7 Glass colors
         [DllImport("dwmapi.dll", EntryPoint = "#127")]
         internal static extern void DwmGetColorizationParameters(ref DWMCOLORIZATIONcolors colors);
+        [DllImport("gdi32.dll")]
+        internal static extern bool DeleteObject(IntPtr hObject);
         #endregion
 
 
@@ -423,14 +425,15 @@ namespace QDUUI.Views.Themes.Windows
                 new System.Single[] {Pr_cl, Pg_cl, Pb_cl, 0, 1} });
 
                 //New instance of ImageAttributes to handle the applying process:  
-                System.Drawing.Imaging.ImageAttributes imAttrs = new System.Drawing.Imaging.ImageAttributes();
+                using (System.Drawing.Imaging.ImageAttributes imAttrs = new System.Drawing.Imaging.ImageAttributes())
+                {
+                    //Update the image attributes with our color matrix:  
+                    imAttrs.SetColorMatrix(clsClrMx);
 
-                //Update the image attributes with our color matrix:  
-                imAttrs.SetColorMatrix(clsClrMx);
-
-                //Draw the original image on the new image one using the     
-                //image attributes to filter(recolor) the image while rendring:  
-                gfx.DrawImage(bmp, new System.Drawing.Rectangle(0, 0, bmp.Width, bmp.Height), 0, 0, bmp.Width, bmp.Height, System.Drawing.GraphicsUnit.Pixel, imAttrs);
+                    //Draw the original image on the new image one using the     
+                    //image attributes to filter(recolor) the image while rendring:  
+                    gfx.DrawImage(bmp, new System.Drawing.Rectangle(0, 0, bmp.Width, bmp.Height), 0, 0, bmp.Width, bmp.Height, System.Drawing.GraphicsUnit.Pixel, imAttrs);
+                }
             }
             return bmpout;
         }
@@ -477,7 +480,9 @@ namespace QDUUI.Views.Themes.Windows
 
                 //Fall back to the default color:  
                 System.Drawing.Color _clr = System.Drawing.Color.FromArgb(ControlStyle.AccentBkgColor.Color.A, ControlStyle.AccentBkgColor.Color.R, ControlStyle.AccentBkgColor.Color.G, ControlStyle.AccentBkgColor.Color.B);
+                System.Drawing.Bitmap bmpOriginal = bmp;
                 bmp = ChangeToColor(bmp, _clr);
+                bmpOriginal.Dispose();
 
                 // After changing color
                 MemoryStream ms = new MemoryStream();
@@ -487,7 +492,12 @@ namespace QDUUI.Views.Themes.Windows
 
                 // Int32Rect.Empty takes the whole bitmap. The resulting BitmapSource is what
                 // bindings to ImageColour see.
-                ControlStyle.ImageColour = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bmp.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                // The BitmapSource holds its own copy, so the GDI bitmap and the recoloured
+                // bitmap are released once it is made.
+                IntPtr hBitmap = bmp.GetHbitmap();
+                ControlStyle.ImageColour = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                DeleteObject(hBitmap);
+                bmp.Dispose();
             }
             catch (Exception Ex)
             {
