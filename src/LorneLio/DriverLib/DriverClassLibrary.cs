@@ -191,10 +191,10 @@ namespace LorneLio.DriverLib
                             // This looks for another entry in this run with the same InstallerPath
                             // to copy from. If none is found, an exe with the same name already in
                             // the download folder is used instead.
-                            var previousVersion1 = driverUpdates.FirstOrDefault(du => du.InstallerPath == driverUpdate.InstallerPath && du != driverUpdate);
-                            string previousVersionPath = previousVersion1 != null ? Path.Combine(previousVersion1.InstallerPath, previousVersion1.InstallerName) : null;
+                            var previousVersion = driverUpdates.FirstOrDefault(du => du.InstallerPath == driverUpdate.InstallerPath && du != driverUpdate);
+                            string previousVersionPath = previousVersion != null ? Path.Combine(previousVersion.InstallerPath, previousVersion.InstallerName) : null;
 
-                            if (previousVersion1 == null)
+                            if (previousVersion == null)
                             {
                                 // When nothing matches, FirstOrDefault returns a default
                                 // KeyValuePair whose Key is null. The IsNullOrEmpty check below
@@ -424,8 +424,8 @@ namespace LorneLio.DriverLib
                 counter = 1;
                 bool bFoundReboot = false;
                 GlobalObjects.AppLogger.WriteLogVerbose("Installing drivers");
-                // This is a lazy query over the reordered list. The counts passed to the prompt at
-                // line 392 are taken from it when the prompt is shown.
+                // This is a lazy query over the reordered list. The counts passed to the untrusted
+                // prompt below are taken from it when the prompt is shown.
                 IEnumerable<DriverUpdate> installerDrivers = driverUpdates.Where(du => du.IsPackageDownloaded);
                 foreach (DriverUpdate driver in installerDrivers)
                 {
@@ -479,7 +479,7 @@ namespace LorneLio.DriverLib
                         // key is known. If the registry DriverDate, read as MM/dd/yyyy, already
                         // equals the available date, an earlier entry's install is taken to have
                         // covered this one.
-                        if (driverUpdates.Where(du => du.InstallerPath == driver.InstallerPath).ToList().Count > 1 && !string.IsNullOrEmpty(driver.DriverInfo.DriverKey))
+                        if (driverUpdates.Count(du => du.InstallerPath == driver.InstallerPath) > 1 && !string.IsNullOrEmpty(driver.DriverInfo.DriverKey))
                         {
                             GlobalObjects.AppLogger.WriteLogVerbose("Found more than one driver with the same update locations hence possible duplicate");
                             GlobalObjects.AppLogger.WriteLogVerbose("Begin double check for driver instllation if there are duplicates in the same installer");
@@ -558,7 +558,7 @@ namespace LorneLio.DriverLib
                                             bool bRestart = false;
                                             retCode = InstallDriver(hwndParent, installfile, driver.DriverInfo.AvailableHardwareId, ref bRestart, true, driver.DriverInfo.bTrustedPublisher);
                                             // A return code of 1 means success. Any other value is
-                                            // handled as a failure at line 525.
+                                            // handled as a failure after the install.
                                             if (retCode == 1)
                                             {
                                                 bCompleted = true;
@@ -623,7 +623,7 @@ namespace LorneLio.DriverLib
                         else
                         {
                             // A failed untrusted driver marks the run as cancelled. That stops the
-                            // cleanup at line 561.
+                            // package cleanup after the loop.
                             if (driver.DriverInfo.bTrustedPublisher == false)
                             {
                                 bCancelled = true;
@@ -634,7 +634,7 @@ namespace LorneLio.DriverLib
                                 GlobalObjects.AppLogger.WriteLogVerbose("Excluding the failed driver {0} from future updates", driver.DriverInfo.DriverName);
                                 // A trusted driver that failed has its package hash excluded, so
                                 // the same package is not offered again.
-                                DriverList.Where(d => d.DriverId == driver.DriverInfo.DriverId).FirstOrDefault().ExcludedMd5 = driver.DriverInfo.Md5;
+                                DriverList.FirstOrDefault(d => d.DriverId == driver.DriverInfo.DriverId).ExcludedMd5 = driver.DriverInfo.Md5;
                             }
                             bw_driver_update_progress_updateUI(counter, totalOutDatedDriverCnt, driver.DriverInfo.DriverName, INSTALL_STAGES.INSTALL_FAILURE, 0, curDriverDownloadId, 0, 0, 0, 0);
                         }
@@ -643,7 +643,7 @@ namespace LorneLio.DriverLib
                         if (CheckStatusRestoreDriver(driver))
                         {
                             GlobalObjects.AppLogger.WriteLogVerbose("Driver has failed validation {0}", driver.DriverInfo.DriverName);
-                            DriverList.Where(d => d.DriverId == driver.DriverInfo.DriverId).FirstOrDefault().ExcludedMd5 = driver.DriverInfo.Md5;
+                            DriverList.FirstOrDefault(d => d.DriverId == driver.DriverInfo.DriverId).ExcludedMd5 = driver.DriverInfo.Md5;
                         }
                     }
                     else
@@ -670,8 +670,8 @@ namespace LorneLio.DriverLib
                 UpdateScanStausAfterUpdate();
                 bw_driver_update_progress_updateUI(0, 0, "", INSTALL_STAGES.CLEANING, 0, 0, 0, 0, 0, 0);
 
-                // This removes the install temp folder, including the user temp fallback chosen at
-                // line 77.
+                // This removes the install temp folder, including the user temp fallback chosen
+                // when the dpinst copy was refused.
                 if (Directory.Exists(strInstallPath))
                 {
                     FileExtractor.DeleteDirectory(strInstallPath);
