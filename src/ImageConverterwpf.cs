@@ -26,8 +26,6 @@ public class ImageConverterwpf {
         } catch (Exception e) {
             GlobalObjects.AppLogger.LogException("BufferFromImage", e);
             return null;
-        } finally {
-            ms = null;
         }
 
     }
@@ -58,9 +56,6 @@ public class ImageConverterwpf {
         } catch (Exception e) {
             GlobalObjects.AppLogger.LogException("BufferFromImage", e);
             return null;
-        } finally {
-            ms = null;
-            returnImage = null;
         }
     }
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -74,10 +69,8 @@ public class ImageConverterwpf {
                 return false;
             }
             for (long i = 0; i < image1bytes.Length; i++) {
-                {
-                    if (image1bytes[i] != image2bytes[i]) {
-                        return false;
-                    }
+                if (image1bytes[i] != image2bytes[i]) {
+                    return false;
                 }
             }
             return true;
@@ -101,7 +94,7 @@ public class ImageConverterwpf {
         // Only works for images loaded through StreamSource. If the stream was disposed or its
         // position is not at the start, the read fails or returns fewer bytes. The BinaryReader
         // disposes the image's stream after reading.
-        Stream streamBitmap = imageSource.StreamSource as Stream;
+        Stream streamBitmap = imageSource.StreamSource;
         byte[] bufferBitmap = null;
 
         if (streamBitmap != null && streamBitmap.Length > 0) {
@@ -136,8 +129,7 @@ public class ImageConverterwpf {
         if (base64EncodedImage.StartsWith("data:")) {
             base64EncodedImage = base64EncodedImage.Replace("data:image/png;base64,", "");
         }
-        byte[] binaryData;
-        binaryData = Convert.FromBase64String(base64EncodedImage);
+        byte[] binaryData = Convert.FromBase64String(base64EncodedImage);
         BitmapImage bi = new BitmapImage();
         using (var ms = new MemoryStream(binaryData)) {
             bi.BeginInit();
