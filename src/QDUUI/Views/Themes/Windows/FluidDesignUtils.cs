@@ -77,9 +77,7 @@ namespace QDUUI.Views.Themes.Windows
                 // assignment there writes through ControlStyle. If this constructor throws, the
                 // exception is only logged and ControlStyle stays null.
                 _cControlStyle = new cControlStyle();
-                // string.IsNullOrEmpty(null) is always true, so the placeholder is always filled
-                // with FR.driver_install_normal and never with an empty string.
-                ControlStyle.MoneyBackLogo = string.Format(FR.strImage_money_back_popup256, Convert.ToString(string.IsNullOrEmpty(null) ? FR.driver_install_normal : string.Empty));
+                ControlStyle.MoneyBackLogo = string.Format(FR.strImage_money_back_popup256, FR.driver_install_normal);
                 SetControlsStyle();
                 // The handler is subscribed only after the first styling pass, so a preference
                 // change cannot reach a half-built style. The handler is static, so the
@@ -357,7 +355,6 @@ namespace QDUUI.Views.Themes.Windows
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Color GetWindowColorizationColor(bool opaque)
         {
-            Color color = new Color();
             DWMCOLORIZATIONcolors parameters = new DWMCOLORIZATIONcolors();
             // This fills the struct through the dwmapi export #127. The call returns no status, so
             // a failure shows up only as zeroed fields.
@@ -365,7 +362,7 @@ namespace QDUUI.Views.Themes.Windows
             // ColorizationAfterglow is packed as 0xAARRGGBB, and the shifts take one byte each.
             // For example, 0x80FF8040 gives A=0x80, R=0xFF, G=0x80, B=0x40. When opaque is true,
             // the alpha is forced to 255 and the packed value is ignored.
-            color = Color.FromArgb(
+            Color color = Color.FromArgb(
                 (opaque ? (byte)255 : (byte)(parameters.ColorizationAfterglow >> 24)),
                 (byte)(parameters.ColorizationAfterglow >> 16),
                 (byte)(parameters.ColorizationAfterglow >> 8),
@@ -458,12 +455,12 @@ namespace QDUUI.Views.Themes.Windows
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void ImageColorChange(string ImageLogeo)
+        public static void ImageColorChange(string ImageLogo)
         {
             try
             {
                 // Before changing color
-                BitmapImage bitmapImageBefore = new BitmapImage(new Uri(ImageLogeo, UriKind.Absolute));
+                BitmapImage bitmapImageBefore = new BitmapImage(new Uri(ImageLogo, UriKind.Absolute));
                 // This assumes 4 bytes per pixel in the decoded format. For example, a
                 // 256-pixel-wide image gives a stride of 1024 bytes and a buffer of 1024 × height.
                 int stride = bitmapImageBefore.PixelWidth * 4;
@@ -485,11 +482,6 @@ namespace QDUUI.Views.Themes.Windows
                 bmpOriginal.Dispose();
 
                 // After changing color
-                MemoryStream ms = new MemoryStream();
-                bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
-                // The stream is rewound to its start after saving.
-                ms.Position = 0;
-
                 // Int32Rect.Empty takes the whole bitmap. The resulting BitmapSource is what
                 // bindings to ImageColour see.
                 // The BitmapSource holds its own copy, so the GDI bitmap and the recoloured
