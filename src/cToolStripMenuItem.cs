@@ -105,11 +105,11 @@ public class cToolStripMenuItem : System.Windows.Forms.ToolStripMenuItem {
             if (this.bIsAppName) {
                 e.Graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SystemDefault;
                 if (this.Image != null) {
-                    using (System.Drawing.SolidBrush oBrush = new System.Drawing.SolidBrush(oColorApp)) e.Graphics.FillRectangle(oBrush, new System.Drawing.Rectangle(this.ContentRectangle.Left, this.ContentRectangle.Top, this.ContentRectangle.Width, this.ContentRectangle.Height));
+                    using (System.Drawing.SolidBrush oBrush = new System.Drawing.SolidBrush(oColorApp)) e.Graphics.FillRectangle(oBrush, this.ContentRectangle);
                 }
                 base.OnPaint(e);
                 System.Drawing.Graphics oGraphics = e.Graphics;
-                using (System.Drawing.SolidBrush oBrush = new System.Drawing.SolidBrush(oColorApp)) e.Graphics.FillRectangle(oBrush, new System.Drawing.Rectangle(this.ContentRectangle.Left, this.ContentRectangle.Top, this.ContentRectangle.Width, this.ContentRectangle.Height));
+                using (System.Drawing.SolidBrush oBrush = new System.Drawing.SolidBrush(oColorApp)) e.Graphics.FillRectangle(oBrush, this.ContentRectangle);
                 // The icon sits at +5,+10 at 32x32, and the text starts at x+40, just past the
                 // icon.
                 oGraphics.DrawIcon(global::QDUUI.Properties.Resources.application, new System.Drawing.Rectangle(this.ContentRectangle.Left + 5, this.ContentRectangle.Top + 10, 32, 32));
@@ -117,7 +117,7 @@ public class cToolStripMenuItem : System.Windows.Forms.ToolStripMenuItem {
             } else {
                 e.Graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
                 if (this.Image != null) {
-                    using (System.Drawing.SolidBrush oBrush = new System.Drawing.SolidBrush(oColorNormal)) e.Graphics.FillRectangle(oBrush, new System.Drawing.Rectangle(this.ContentRectangle.Left, this.ContentRectangle.Top, this.ContentRectangle.Width, this.ContentRectangle.Height));
+                    using (System.Drawing.SolidBrush oBrush = new System.Drawing.SolidBrush(oColorNormal)) e.Graphics.FillRectangle(oBrush, this.ContentRectangle);
                 }
                 base.OnPaint(e);
                 System.Drawing.Graphics oGraphics = e.Graphics;
@@ -129,13 +129,13 @@ public class cToolStripMenuItem : System.Windows.Forms.ToolStripMenuItem {
                 // hides what base.OnPaint drew. It draws no divider lines, so the dividers drop
                 // out while the row is highlighted.
                 if (bMousehover) {
-                    using (System.Drawing.SolidBrush oBrush = new System.Drawing.SolidBrush(oColorHover)) e.Graphics.FillRectangle(oBrush, new System.Drawing.Rectangle(this.ContentRectangle.Left, this.ContentRectangle.Top, this.ContentRectangle.Width, this.ContentRectangle.Height));
+                    using (System.Drawing.SolidBrush oBrush = new System.Drawing.SolidBrush(oColorHover)) e.Graphics.FillRectangle(oBrush, this.ContentRectangle);
                     
                      using (Font oGlyphFont = GetFontFamiliy()) oGraphics.DrawString(this.sFontSting, oGlyphFont, Brushes.White, new System.Drawing.Point(this.ContentRectangle.Left + 3, this.ContentRectangle.Top + 10));
                     oGraphics.DrawString(this.Text, this.Font, Brushes.White, new System.Drawing.Point(this.ContentRectangle.Left + 35, this.ContentRectangle.Top + 8));
 
                 } else {
-                    using (System.Drawing.SolidBrush oBrush = new System.Drawing.SolidBrush(oColorNormal)) e.Graphics.FillRectangle(oBrush, new System.Drawing.Rectangle(this.ContentRectangle.Left, this.ContentRectangle.Top, this.ContentRectangle.Width, this.ContentRectangle.Height));
+                    using (System.Drawing.SolidBrush oBrush = new System.Drawing.SolidBrush(oColorNormal)) e.Graphics.FillRectangle(oBrush, this.ContentRectangle);
                     using (Font oGlyphFont = GetFontFamiliy()) oGraphics.DrawString(this.sFontSting, oGlyphFont, Brushes.White, new System.Drawing.Point(this.ContentRectangle.Left + 3, this.ContentRectangle.Top + 10));
                     oGraphics.DrawString(this.Text, this.Font, Brushes.White, new System.Drawing.Point(this.ContentRectangle.Left + 35, this.ContentRectangle.Top + 8));
 
@@ -149,12 +149,9 @@ public class cToolStripMenuItem : System.Windows.Forms.ToolStripMenuItem {
                             e.Graphics.DrawLine(oPen, new System.Drawing.Point(30, 0), new System.Drawing.Point(30, 240));
                             if (this.isHorizontal)
                             {
-                                using (System.Drawing.Pen oHPen = new System.Drawing.Pen(oLineColor))
-                                {
-                                    // The horizontal bottom line starts at x+29, next to the vertical
-                                    // divider, so it only underlines the text column.
-                                    e.Graphics.DrawLine(oHPen, new System.Drawing.Point(this.ContentRectangle.Left + 29, this.ContentRectangle.Bottom - 1), new System.Drawing.Point(this.ContentRectangle.Right, this.ContentRectangle.Bottom - 1));
-                                }
+                                // The horizontal bottom line starts at x+29, next to the vertical
+                                // divider, so it only underlines the text column.
+                                e.Graphics.DrawLine(oPen, new System.Drawing.Point(this.ContentRectangle.Left + 29, this.ContentRectangle.Bottom - 1), new System.Drawing.Point(this.ContentRectangle.Right, this.ContentRectangle.Bottom - 1));
                             }
                         }
 
