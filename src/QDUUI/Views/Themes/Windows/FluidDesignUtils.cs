@@ -102,7 +102,7 @@ namespace QDUUI.Views.Themes.Windows
                 // is swallowed without logging.
                 SetControlsStyle();
                 // Update image if it is dependent on color
-                ((QDUUI.ViewModel.FRMS.MainWindowViewModel)((FrameworkElement)App.oMainWindowReference).DataContext).UpdateVendorLogo();
+                ((QDUUI.ViewModel.FRMS.MainWindowViewModel)App.oMainWindowReference.DataContext).UpdateVendorLogo();
                 // This recolours the money-back image with the accent brush that SetControlsStyle
                 // has just assigned.
                 ImageColorChange(ControlStyle.MoneyBackLogo);
